@@ -19,6 +19,7 @@ namespace WczytywanieModelu
         Vector3 PozycjaKamery = new Vector3(0, 0, 2.5f);
         KeyboardState poprzedniStanKlawiatury = Keyboard.GetState();
         Matrix kumulowaniePrzeksztalcenieSwiata = Matrix.Identity;
+        RasterizerState wypelnianieObrysu;
         public Game1()
         {
             graphics = new GraphicsDeviceManager(this);
@@ -74,7 +75,11 @@ namespace WczytywanieModelu
                 // apply to the whole model.
                 foreach (ModelMeshPart element in mesh.MeshParts) element.Effect = efekt;
             }
-
+            // One state object for the whole game, set on every frame. Culling is switched off so
+            // back faces are drawn too.
+            wypelnianieObrysu = new RasterizerState();
+            wypelnianieObrysu.CullMode = CullMode.None;
+            wypelnianieObrysu.FillMode = FillMode.Solid;
 
         }
         /// <summary>
@@ -143,11 +148,6 @@ namespace WczytywanieModelu
         {
             GraphicsDevice device = GraphicsDevice;
             device.Clear(Color.Black);
-            // A new state object is created on every frame. Culling is switched off so back faces
-            // are drawn too.
-            RasterizerState wypelnianieObrysu = new RasterizerState();
-            wypelnianieObrysu.CullMode = CullMode.None;
-            wypelnianieObrysu.FillMode = FillMode.Solid;
             device.RasterizerState = wypelnianieObrysu;
             device.BlendState = BlendState.Opaque;
             foreach (ModelMesh mesh in model.Meshes) mesh.Draw();
