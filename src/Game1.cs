@@ -39,7 +39,7 @@ namespace WczytywanieModelu
             // The view volume is 2 units high at the near plane (distance 1), with the width
             // scaled by the aspect ratio. For example, 800x480 gives a width of about 3.33. The
             // far plane is at 100.
-            Projection =Matrix .CreatePerspective( 2.0f * this.graphics.GraphicsDevice.Viewport.AspectRatio, 2, 1, 100.0f);
+            Projection = Matrix.CreatePerspective(2.0f * this.graphics.GraphicsDevice.Viewport.AspectRatio, 2, 1, 100.0f);
 
             View = Matrix.CreateLookAt(PozycjaKamery, Vector3.Zero, Vector3.Up);
 
