@@ -57,7 +57,6 @@ namespace WczytywanieModelu
         /// </summary>
         protected override void LoadContent()
         {
-            // Create a new SpriteBatch, which can be used to draw textures.
             efekt = Content.Load<Effect>("Efekt");
             efekt.Parameters["Color"].SetValue(Color.CornflowerBlue.ToVector4());
             // Gives a valid starting value before the first Update. Update sets it again every
@@ -67,6 +66,7 @@ namespace WczytywanieModelu
             efekt.Parameters["TeksturowanieWlaczone"].SetValue(true);
             efekt.Parameters["Tekstura"].SetValue(Content.Load<Texture2D>("Lena"));
             efekt.Parameters["Tekstura2"].SetValue(Content.Load<Texture2D>("Tekstura_Alfa"));
+            // Create a new SpriteBatch, which can be used to draw textures.
             spriteBatch = new SpriteBatch(GraphicsDevice);
             model = Content.Load<Model>("teapot_LR");
             foreach (ModelMesh mesh in model.Meshes)
@@ -112,15 +112,15 @@ namespace WczytywanieModelu
             if (stanKlawiatury.IsKeyDown(Keys.Down)) przeksztalcenie *= Matrix.CreateRotationX(.01f);
            
             // Moves the view out by the camera distance so the A/D/W/S rotations that follow turn
-            // the camera about the model rather than about the eye. Line 127 moves it back. This
-            // runs whenever any key is down, but the two translations cancel when no rotation key
-            // is held.
+            // the camera about the model rather than about the eye. The translation after them
+            // moves it back. This runs whenever any key is down, but the two translations cancel
+            // when no rotation key is held.
             if (stanKlawiatury.GetPressedKeys().Count() > 0) View *= Matrix.CreateTranslation(0, 0, 2.5f);
             if (stanKlawiatury.IsKeyDown(Keys.A)) View *= Matrix.CreateRotationY(-.01f);
             if (stanKlawiatury.IsKeyDown(Keys.D)) View *= Matrix.CreateRotationY(.01f);
             if (stanKlawiatury.IsKeyDown(Keys.W)) View *= Matrix.CreateRotationX(-.01f);
             if (stanKlawiatury.IsKeyDown(Keys.S)) View *= Matrix.CreateRotationX(.01f);
-            // Undoes the translation at line 122. It must come after the rotations, or the camera
+            // Undoes the translation above. It must come after the rotations, or the camera
             // would turn about its own position instead of orbiting.
             if (stanKlawiatury.GetPressedKeys().Count() > 0) View *= Matrix.CreateTranslation(0, 0, -2.5f);
             if (stanKlawiatury.IsKeyDown(Keys.PageUp)) przeksztalcenie *= Matrix.CreateScale(1.01f);
